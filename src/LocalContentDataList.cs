@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+[System.Serializable]
+public class LocalContentData
+{
+    public string GameName;
+    public bool IsSelected;
+}
+[System.Serializable]
+public class LocalContentDataList
+{
+    public List<LocalContentData> LocalContents = new List<LocalContentData>();
+}
