@@ -4,6 +4,7 @@ public class LocalContentData
 {
     public string GameName;
     public bool IsSelected;
+    public string DownloadedVersion;
 }
 [System.Serializable]
 public class LocalContentDataList

@@ -45,9 +45,9 @@ public class HeaderPannel : MonoBehaviour,IThemeObserver
         _userName.SetText(_loginManager.UserName);
         _userEmail.SetText(_loginManager.UserEmail);
 
-        string profileLink = "https://www.clipartkey.com/mpngs/m/199-1990726_funny-monkey-png-monkey-face-transparent.png";
+        string profileLink = APIConfig.Instance.GetEndpoint("profilePicture");
         var imageLoader = new ImageLoader();
-        Singleton<APIManager>.Instance.GetRequest(profileLink, null, onSucess => {}, onError=>{ Debug.Log($"Error is {onError}"); });
+        Singleton<APIManager>.Instance.GetRequest(profileLink, null, onSucess => OnImageDownloadSuccess(onSucess), onError=>{ Debug.Log($"Error is {onError}"); });
       
         yield return null;
             
