@@ -29,8 +29,8 @@ public class DesktopLauncher : ILauncher
                     FileName = actualPath,
                     Arguments = launchArgs,
                     UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true
+                    RedirectStandardOutput = false,
+                    RedirectStandardError = false
                 },
                 EnableRaisingEvents = true
             };

@@ -29,6 +29,7 @@ public class LauncherTests
         Application.persistentDataPath = _data;
         Environment.SetEnvironmentVariable("PATH", Path.GetFullPath("../../../../stubs") + ":" + Environment.GetEnvironmentVariable("PATH"));
         foreach (var file in Directory.GetFiles("../../../../stubs/server")) Files["/" + Path.GetFileName(file)] = File.ReadAllBytes(file);
+        Files["/Classroom.zip"] = File.ReadAllBytes("../../../Classroom.zip");
     }
 
     // Serves Files on a free loopback port and points APIConfig's endpoints there.
