@@ -50,7 +50,7 @@ public class DesktopInstaller : IInstaller
             Task<string> outputTask = unzipProcess.StandardOutput.ReadToEndAsync();
             Task<string> errorTask = unzipProcess.StandardError.ReadToEndAsync();
 
-            if (!unzipProcess.WaitForExit(timeoutMilliseconds))
+            if (!await Task.Run(() => unzipProcess.WaitForExit(timeoutMilliseconds)))
             {
                 unzipProcess.Kill();
                 result?.Invoke(false);

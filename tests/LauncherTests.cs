@@ -15,7 +15,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test runs the scene that the start builds, on its own data folder, with the catalogue served on loopback.
+// Each test runs the start's scene on its own data folder, the catalogue served on loopback.
 public class LauncherTests
 {
     private static readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
@@ -79,9 +79,10 @@ public class LauncherTests
         Assert.True(done());
     }
 
-    private static void Download(string row)
+    private void Download(string row)
     {
         Player.Send($"click {row}/Download");
+        Assert.False(Directory.Exists(_data + "/Games/Classroom/Classroom.app/Contents/MacOS"));
         Until(() => GameObject.Find(row + "/Play") != null);
     }
 
