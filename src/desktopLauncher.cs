@@ -39,7 +39,7 @@ public class DesktopLauncher : ILauncher
 
             BringProcessToFront(System.IO.Path.GetFileNameWithoutExtension(actualPath));
         }
-        catch (IndexOutOfRangeException)
+        catch (Exception)
         {
             Debug.Log("Error in launching app");
         }
@@ -52,12 +52,13 @@ public class DesktopLauncher : ILauncher
 
     private void OnMiniGameExited(object sender, EventArgs e)
     {
+        ((Process)sender).Dispose();
         BringProcessToFront(System.Diagnostics.Process.GetCurrentProcess().ProcessName);
     }
 
     private void BringProcessToFront(string processName = null)
     {
-        Process bringToFront = new Process();
+        using Process bringToFront = new Process();
         bringToFront.StartInfo.FileName = "osascript";
         bringToFront.StartInfo.Arguments = $"-e 'tell application \"System Events\" to set frontmost of process \"{processName}\" to true'";
         bringToFront.StartInfo.UseShellExecute = false;
@@ -78,7 +79,7 @@ public class DesktopLauncher : ILauncher
 
     private void MinimizeLauncher()
     {
-        Process minimizeProcess = new Process();
+        using Process minimizeProcess = new Process();
         minimizeProcess.StartInfo.FileName = "osascript";
         minimizeProcess.StartInfo.Arguments = $"-e 'tell application \"System Events\" to set visible of process \"{System.Diagnostics.Process.GetCurrentProcess().ProcessName}\" to false'";
         minimizeProcess.StartInfo.UseShellExecute = false;
