@@ -58,7 +58,7 @@ public class ExploreItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
                     ShowConfirmationPopup($"Do you want to add {_content.GameName} to your subscription?.","Note: Games can't be changed until the subscription renews.",
                         onConfirm: () =>
                         {
-                            Singleton<global::alter.learning.DownloadController>.Instance.AddSelectedGame(_content);
+                            Singleton<DownloadController>.Instance.AddSelectedGame(_content);
                             Debug.Log("Add selected game");
                             UpdateToggleUI(true);
                         },
@@ -96,7 +96,7 @@ public class ExploreItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
     {
         _isToggleChangingProgrammatically = true; 
         selectToggle.isOn = false; 
-        Singleton<global::alter.learning.DownloadController>.Instance.RemoveSelectedGame(_content);
+        Singleton<DownloadController>.Instance.RemoveSelectedGame(_content);
         _isToggleChangingProgrammatically = false;
         UpdateToggleUI(false);
     }
@@ -105,7 +105,7 @@ public class ExploreItem : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
     {
         _isToggleChangingProgrammatically = true; 
         selectToggle.isOn = true; 
-        Singleton<global::alter.learning.DownloadController>.Instance.AddSelectedGame(_content);
+        Singleton<DownloadController>.Instance.AddSelectedGame(_content);
         _isToggleChangingProgrammatically = false;
         UpdateToggleUI(true);
     }
