@@ -62,7 +62,7 @@ namespace alter.learning
             content.IsSelected = true;
             if (!_myGames.ContainsKey(content))
             {
-                AddToMyGames(content, _explorePage.GetExploreItemByIndex(content));
+                AddToMyGames(content, _explorePage.GetExploreItemByContent(content));
             }
             SaveLocalContent();
         }

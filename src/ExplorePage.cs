@@ -41,7 +41,7 @@ public class ExplorePage : MonoBehaviour
         }
     }
 
-    public ExploreItem GetExploreItemByIndex(Content content)
+    public ExploreItem GetExploreItemByContent(Content content)
     {
         foreach(ExploreItem e in _exploreItems)
         {
