@@ -19,10 +19,10 @@ public class CreateEventsTab : MonoBehaviour
         string url = "https://www.youtube.com/";
         if (_aLWebView == null)
         {
-            WebViewFactory.GetWebView(callback => 
+            WebViewFactory.GetWebView(webView => 
             {
                 url = "https://connect.community.example/members/" + Singleton<LoginManager>.Instance.UserNickname + "/create-event/";
-			    _aLWebView = callback; 
+			    _aLWebView = webView; 
 			    _aLWebView.LoadURL(url);
 			    _aLWebView.Resize(_webUI, 2);
             });

@@ -17,7 +17,7 @@ public class ExplorePage : MonoBehaviour
     {
         ExploreItem item = Instantiate(_exploreItemPrefab, _parent);
 
-        Singleton<APIManager>.Instance.GetRequest(content.ImageURL, null, onSuccess => OnImageDownloadSuccess(onSuccess, item, content.GameName),null);
+        Singleton<APIManager>.Instance.GetRequest(content.ImageURL, null, data => OnImageDownloadSuccess(data, item, content.GameName),null);
 
         item.Setup(content,isSelected);
         _exploreItems.Add(item);

@@ -47,7 +47,7 @@ public class HeaderPannel : MonoBehaviour,IThemeObserver
 
         string profileLink = APIConfig.Instance.GetEndpoint("profilePicture");
         var imageLoader = new ImageLoader();
-        Singleton<APIManager>.Instance.GetRequest(profileLink, null, onSucess => OnImageDownloadSuccess(onSucess), onError=>{ Debug.Log($"Error is {onError}"); });
+        Singleton<APIManager>.Instance.GetRequest(profileLink, null, OnImageDownloadSuccess, error=>{ Debug.Log($"Error is {error}"); });
       
         yield return null;
             
