@@ -23,7 +23,3 @@ public class LauncherAutoUpdater : Singleton<LauncherAutoUpdater>
         return Application.version;
     }
 }
-
-public class ImageLoader
-{
-}

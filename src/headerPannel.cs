@@ -46,7 +46,6 @@ public class HeaderPannel : MonoBehaviour,IThemeObserver
         _userEmail.SetText(_loginManager.UserEmail);
 
         string profileLink = APIConfig.Instance.GetEndpoint("profilePicture");
-        var imageLoader = new ImageLoader();
         Singleton<APIManager>.Instance.GetRequest(profileLink, null, OnImageDownloadSuccess, error=>{ Debug.Log($"Error is {error}"); });
       
         yield return null;
